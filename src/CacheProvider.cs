@@ -21,9 +21,9 @@ namespace CALVARA.Library.Web
             var cache = HttpContext.Current.Application[Constants.AllDataCache + companyId] as Dictionary<string, object>;
             if (cache != null)
             {
-                var joinParam = string.Join(string.Empty, listParam);
-                // The key is the enum name, a bar, then the parameters joined with no separator,
-                // so ("1", "23") and ("12", "3") both give "Art|123".
+                var joinParam = string.Join("|", listParam);
+                // The key is the enum name, a bar, then the parameters joined with bars,
+                // so ("1", "23") gives "Art|1|23" and ("12", "3") gives "Art|12|3".
                 var cacheKey = key + "|" + joinParam;
                 if (cache.ContainsKey(cacheKey))
                 {
@@ -50,7 +50,7 @@ namespace CALVARA.Library.Web
             int.TryParse(HttpContext.Current.Session[Constants.SessionCompanyId].ToString(), out companyId);
             var cache = HttpContext.Current.Application[Constants.AllDataCache + companyId] as Dictionary<string, object> ??
                         new Dictionary<string, object>();
-            var joinParam = string.Join(string.Empty, listParam);
+            var joinParam = string.Join("|", listParam);
             var cacheKey = key + "|" + joinParam;
             cache[cacheKey] = value;
             HttpContext.Current.Application[Constants.AllDataCache + companyId] = cache;

@@ -32,7 +32,9 @@ public class CacheProviderTests
     {
         SignIn(2);
         SetCache("a", Keys.Art, 1, 23);
+        SetCache("b", Keys.Art, 12, 3);
         Assert.Equal("a", GetCache<string>(Keys.Art, 1, 23));
+        Assert.Equal("b", GetCache<string>(Keys.Art, 12, 3));
         Assert.Null(GetCache<string>(Keys.Pro, 1));
     }
 
