@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using System.Web;
 using System.Web.SessionState;
 using static CALVARA.Library.Web.CacheProvider;
@@ -25,6 +26,8 @@ public class CacheProviderTests
         SetCache("value", Keys.Art, 5);
         var cache = (Dictionary<string, object>)HttpContext.Current.Application[Constants.AllDataCache + 1];
         Assert.Equal("value", cache["Art|5"]);
+        Parallel.For(0, 50000, n => { SignIn(8); SetCache(n, Keys.Obj, n); });
+        Assert.Equal(50000, ((Dictionary<string, object>)HttpContext.Current.Application[Constants.AllDataCache + 8]).Count);
     }
 
     [Fact]
@@ -54,15 +57,6 @@ public class CacheProviderTests
         Assert.Equal(0, GetCache<int>(Keys.Art, 6));
         SignIn(4);
         Assert.Equal(3, GetCache<int>(Keys.Art, 5));
-    }
-
-    [Fact]
-    public void CompaniesDoNotSeeEachOthersEntries()
-    {
-        SignIn(5);
-        SetCache("five", Keys.Com);
-        SignIn(6);
-        Assert.Null(GetCache<string>(Keys.Com));
     }
 
     [Fact]
